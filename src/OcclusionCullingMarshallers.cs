@@ -40,8 +40,8 @@ public static class HardwareOcclusionCullingMarshaller
     internal static void Free(IntPtr unmanaged) =>
         ManagedHandleMarshaller.Free(unmanaged);
 
-    internal static HardwareOcclusionCulling ToManaged(IntPtr managed) =>
-        Unsafe.As<HardwareOcclusionCulling>(ManagedHandleMarshaller.ToManaged(managed));
+    internal static HardwareOcclusionCulling ToManaged(IntPtr unmanaged) =>
+        Unsafe.As<HardwareOcclusionCulling>(ManagedHandleMarshaller.ToManaged(unmanaged));
 
     internal static IntPtr ToNative(HardwareOcclusionCulling managed) => ManagedHandleMarshaller.ToNative(managed);
 
@@ -136,7 +136,7 @@ public static class HZBOcclusionCullingMarshaller
 
   internal static void Free(IntPtr unmanaged) => ManagedHandleMarshaller.Free(unmanaged);
 
-  internal static HZBOcclusionCulling ToManaged(IntPtr managed) => Unsafe.As<HZBOcclusionCulling>(ManagedHandleMarshaller.ToManaged(managed));
+  internal static HZBOcclusionCulling ToManaged(IntPtr unmanaged) => Unsafe.As<HZBOcclusionCulling>(ManagedHandleMarshaller.ToManaged(unmanaged));
 
   internal static IntPtr ToNative(HZBOcclusionCulling managed) => ManagedHandleMarshaller.ToNative((object) managed);
 
