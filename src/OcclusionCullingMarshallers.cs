@@ -60,7 +60,7 @@ public static class HardwareOcclusionCullingMarshaller
         /// the handle no longer resolves to it. A null object becomes IntPtr.Zero, never a handle.
         /// </summary>
         public static IntPtr ConvertToUnmanaged(HardwareOcclusionCulling managed) =>
-            managed != null ? ManagedHandle.ToIntPtr((object) managed, GCHandleType.Weak) : IntPtr.Zero;
+            managed != null ? ManagedHandle.ToIntPtr(managed, GCHandleType.Weak) : IntPtr.Zero;
 
         /// <summary>
         /// This Free releases nothing. Any handle returned by ConvertToUnmanaged is not freed here.
@@ -81,7 +81,7 @@ public static class HardwareOcclusionCullingMarshaller
         /// handle and map null to IntPtr.Zero.
         /// </summary>
         public static IntPtr ConvertToUnmanaged(HardwareOcclusionCulling managed) =>
-            managed != null ? ManagedHandle.ToIntPtr((object) managed, GCHandleType.Weak) : IntPtr.Zero;
+            managed != null ? ManagedHandle.ToIntPtr(managed, GCHandleType.Weak) : IntPtr.Zero;
 
         public static void Free(IntPtr unmanaged)
         {
@@ -132,20 +132,20 @@ public static class HZBOcclusionCullingMarshaller
 {
   internal static HZBOcclusionCulling ConvertToManaged(IntPtr unmanaged) => Unsafe.As<HZBOcclusionCulling>(ManagedHandleMarshaller.ConvertToManaged(unmanaged));
 
-  internal static IntPtr ConvertToUnmanaged(HZBOcclusionCulling managed) => ManagedHandleMarshaller.ConvertToUnmanaged((object) managed);
+  internal static IntPtr ConvertToUnmanaged(HZBOcclusionCulling managed) => ManagedHandleMarshaller.ConvertToUnmanaged(managed);
 
   internal static void Free(IntPtr unmanaged) => ManagedHandleMarshaller.Free(unmanaged);
 
   internal static HZBOcclusionCulling ToManaged(IntPtr unmanaged) => Unsafe.As<HZBOcclusionCulling>(ManagedHandleMarshaller.ToManaged(unmanaged));
 
-  internal static IntPtr ToNative(HZBOcclusionCulling managed) => ManagedHandleMarshaller.ToNative((object) managed);
+  internal static IntPtr ToNative(HZBOcclusionCulling managed) => ManagedHandleMarshaller.ToNative(managed);
 
   [HideInEditor]
   public static class NativeToManaged
   {
     public static HZBOcclusionCulling ConvertToManaged(IntPtr unmanaged) => Unsafe.As<HZBOcclusionCulling>(ManagedHandleMarshaller.NativeToManaged.ConvertToManaged(unmanaged));
 
-    public static IntPtr ConvertToUnmanaged(HZBOcclusionCulling managed) => managed != null ? ManagedHandle.ToIntPtr((object) managed, GCHandleType.Weak) : IntPtr.Zero;
+    public static IntPtr ConvertToUnmanaged(HZBOcclusionCulling managed) => managed != null ? ManagedHandle.ToIntPtr(managed, GCHandleType.Weak) : IntPtr.Zero;
 
     public static void Free(IntPtr unmanaged)
     {
@@ -157,7 +157,7 @@ public static class HZBOcclusionCullingMarshaller
   {
     public static HZBOcclusionCulling ConvertToManaged(IntPtr unmanaged) => Unsafe.As<HZBOcclusionCulling>(ManagedHandleMarshaller.NativeToManaged.ConvertToManaged(unmanaged));
 
-    public static IntPtr ConvertToUnmanaged(HZBOcclusionCulling managed) => managed != null ? ManagedHandle.ToIntPtr((object) managed, GCHandleType.Weak) : IntPtr.Zero;
+    public static IntPtr ConvertToUnmanaged(HZBOcclusionCulling managed) => managed != null ? ManagedHandle.ToIntPtr(managed, GCHandleType.Weak) : IntPtr.Zero;
 
     public static void Free(IntPtr unmanaged)
     {
@@ -169,7 +169,7 @@ public static class HZBOcclusionCullingMarshaller
   {
     private ManagedHandleMarshaller.Bidirectional marsh;
 
-    public void FromManaged(HZBOcclusionCulling managed) => this.marsh.FromManaged((object) managed);
+    public void FromManaged(HZBOcclusionCulling managed) => this.marsh.FromManaged(managed);
 
     public IntPtr ToUnmanaged() => this.marsh.ToUnmanaged();
 
@@ -194,5 +194,5 @@ public static class IOcclusionCullingMarshaller
   /// </summary>
   internal static IOcclusionCulling ConvertToManaged(IntPtr unmanaged) => (IOcclusionCulling) ManagedHandleMarshaller.ConvertToManaged(unmanaged);
 
-  internal static IntPtr ConvertToUnmanaged(IOcclusionCulling managed) => ManagedHandleMarshaller.ConvertToUnmanaged((object) managed);
+  internal static IntPtr ConvertToUnmanaged(IOcclusionCulling managed) => ManagedHandleMarshaller.ConvertToUnmanaged(managed);
 }
